@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace EasyForecast
+{
+    [Serializable]
+   public class Level
+    {
+        public int Period;
+        public decimal Value;
+        public List<DateTime> dates;
+    }
+}
