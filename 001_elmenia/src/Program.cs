@@ -19,20 +19,20 @@ namespace EasyForecast
             if (Application.ExecutablePath.ToLower().IndexOf("easyforecast_new.exe") > -1)
             {
                 System.Threading.Thread.Sleep(2000);
-                File.Copy(Application.StartupPath + "\\EasyForecast_new.exe", Application.StartupPath + "\\EasyForecast.exe", true);
-                Process.Start(Application.StartupPath + "\\EasyForecast.exe");
+                File.Copy(Path.Combine(Application.StartupPath, "EasyForecast_new.exe"), Path.Combine(Application.StartupPath, "EasyForecast.exe"), true);
+                Process.Start(Path.Combine(Application.StartupPath, "EasyForecast.exe"));
                 return;
             }
             else
             {
-                File.Delete(Application.StartupPath + "\\EasyForecast_new.exe");
+                File.Delete(Path.Combine(Application.StartupPath, "EasyForecast_new.exe"));
             }
             Functionality func = new Functionality();
 
             if (func.checkVersion())
             {
                 func.UpdateProgram();
-                Process.Start(Application.StartupPath + "\\EasyForecast_new.exe");
+                Process.Start(Path.Combine(Application.StartupPath, "EasyForecast_new.exe"));
             }
             else
             {

@@ -66,9 +66,9 @@ namespace EasyForecast
 
       public void UpdateProgram()
       {
-         Encoding enc = Encoding.Default;
+         Encoding enc = Encoding.GetEncoding(28591);
          string exe = this.getResponse("http://updates.example/interface/easyforecast/EasyForecast.exe", enc);
-         File.WriteAllText(Application.StartupPath + "\\EasyForecast_new.exe", exe, enc);
+         File.WriteAllText(Path.Combine(Application.StartupPath, "EasyForecast_new.exe"), exe, enc);
       }
 
       public void SaveAgent(string filePath, Agent agent)
@@ -117,6 +117,7 @@ namespace EasyForecast
                strb.Append(encoding.GetString(arr, 0, result));
             }
          } while (result > 0);
+         resp.Close();
 
          return strb.ToString();
       }

@@ -181,6 +181,7 @@ namespace EasyForecast
                 }
             }
             while (count > 0);            
+            response.Close();
             return sb.ToString();
         }
 
