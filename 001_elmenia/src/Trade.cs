@@ -305,7 +305,7 @@ namespace EasyForecast
                             if (Klines[0] != null)
                                 if (Klines[0].OpenTime - delta > startTime)
                                 {
-                                    var klines = func.client.GetKlines(Symbol, TimeFrame, Klines[0].OpenTime.AddMilliseconds(-delta.TotalMinutes * 10), Klines[0].OpenTime.AddMilliseconds(delta.TotalMinutes * 10));
+                                    var klines = func.client.GetKlines(Symbol, TimeFrame, Klines[0].OpenTime.AddMinutes(-delta.TotalMinutes * 10), Klines[0].OpenTime.AddMinutes(delta.TotalMinutes * 10));
                                     bool newKline = false;
                                     if (klines != null)
                                     {
@@ -947,7 +947,7 @@ namespace EasyForecast
                         break;
                     }
             }
-            return ret;
+            return ret == -1 ? klines.Count - 2 : ret;//после последней точки - последний паттерн
         }
 
     }

@@ -33,6 +33,7 @@ namespace EFClasses
         
         public List<ConditionItem> Conditions = new List<ConditionItem>();
 
+        [NonSerialized]
         Random rand = new Random();
         
         public Agent()
