@@ -71,18 +71,18 @@ def api(path, q):
     if path == "/api/getservertime.ashx":
         return time.strftime(FMT, time.localtime(now))
     if path == "/api/getmarkets.ashx":
-        return "\r\n".join(MARKETS[q["market"]] if "market" in q else MARKETS)
+        return "\n".join(MARKETS[q["market"]] if "market" in q else MARKETS)
     if path == "/api/gettickers.ashx":
         markets = [q["market"]] if "market" in q else MARKETS
-        return "\r\n".join((s if "market" in q else s + "@" + m) + ";" + num(price(s, m, now))
+        return "\n".join((s if "market" in q else s + "@" + m) + ";" + num(price(s, m, now))
                            for m in markets for s in MARKETS[m])
     if path == "/api/getcandles.ashx":
-        return "\r\n".join(candles(q["symbol"], q["market"], FRAMES[q["timeframe"]], q, now))
+        return "\n".join(candles(q["symbol"], q["market"], FRAMES[q["timeframe"]], q, now))
     if path == "/api/analytics/Get24HPrice.ashx":
         rows = [r.split(";") for r in candles(q["symbol"], q["market"], 5, {"from": time.strftime(FMT, time.localtime(now - 86400))}, now)]
         values = [rows[0][0], rows[-1][1], max(rows, key=lambda r: float(r[2].replace(",", ".")))[2],
                   min(rows, key=lambda r: float(r[3].replace(",", ".")))[3]]
-        return "\r\n".join(values)
+        return "\n".join(values)
     return None
 
 
