@@ -594,6 +594,7 @@ namespace EasyForecast
             button1.Text = "Add";
             button1.Click += button1_Click;
             checkedListBox1.BackColor = Color.Black;
+            checkedListBox1.CheckOnClick = true;
             checkedListBox1.ForeColor = Color.Silver;
             checkedListBox1.Location = new Point(10, 392);
             checkedListBox1.Size = new Size(210, 100);
