@@ -132,7 +132,7 @@ namespace EasyForecast
             fill = true;
             comboBox1.SelectedItem = trade.TimeFrame;
             comboBox2.SelectedIndex = trade.RSI ? 1 : trade.ATR ? 2 : trade.CCI ? 3 : trade.ADX ? 4 : trade.MACD ? 5 : trade.Santiment ? 6 : 0;
-            if (trade.RSIperiod > 0)
+            if (trade.RSIperiod > 1)
                 numericUpDown1.Value = trade.RSIperiod;
             checkBox1.Checked = trade.TrainerMode;
             if (trade.FromDate > dateTimePicker1.MinDate)
@@ -600,6 +600,7 @@ namespace EasyForecast
             checkedListBox1.Size = new Size(210, 100);
             checkedListBox1.ItemCheck += checkedListBox1_ItemCheck;
             //тренажер
+            checkBox1.AutoSize = true;
             checkBox1.Location = new Point(10, 502);
             checkBox1.Size = new Size(80, 24);
             checkBox1.Text = "Trainer";
