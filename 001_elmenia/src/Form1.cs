@@ -415,17 +415,19 @@ namespace EasyForecast
 
         private void toolStripMenuItem4_Click(object sender, EventArgs e)
         {
-            SaveFileDialog dialog = new SaveFileDialog();
-            dialog.Filter = "CSV|*.csv";
-            if (dialog.ShowDialog() == DialogResult.OK)
-                glob.pathSavePoint = dialog.FileName;
+            using (SaveFileDialog dialog = new SaveFileDialog())
+            {
+                dialog.Filter = "CSV|*.csv";
+                if (dialog.ShowDialog() == DialogResult.OK)
+                    glob.pathSavePoint = dialog.FileName;
+            }
         }
 
         private void PlaceOrder(OrderSide side, bool stoploss)
         {
-            PostOrder post = new PostOrder(glob, func, menuPrice, side, stoploss);
-            if (post.ShowDialog(this) == DialogResult.OK)
-                ExecuteOrder(post.order, stoploss);
+            using (PostOrder post = new PostOrder(glob, func, menuPrice, side, stoploss))
+                if (post.ShowDialog(this) == DialogResult.OK)
+                    ExecuteOrder(post.order, stoploss);
         }
 
         //ордер с графика: биржа не подключена, ордер исполняется по своей цене
