@@ -332,16 +332,7 @@ namespace EasyForecast
                 List<PatternPoint>[] levels = { trade.ATRRSIYellow, trade.ATRRSIRed, trade.ATRRSIBlue, trade.ATRRSIPink };
                 Color[] colors = { glob.chart_settings.h1_line_color, glob.chart_settings.h2_line_color, glob.chart_settings.h3_line_color, glob.chart_settings.h4_line_color };
                 for (int l = 0; l < levels.Length; l++)
-                    if (levels[l] != null)
-                    {
-                        points.Clear();
-                        for (int i = 0; i < levels[l].Count; i++)
-                            if (levels[l][i].Time >= trade.startTime && levels[l][i].Time <= trade.endTime)
-                                points.Add(new PointF(X(levels[l][i].Time, trade, w), Y((double)levels[l][i].Value, min, max, h)));
-                        if (points.Count > 1)
-                            using (Pen pen = new Pen(colors[l], l + 1))
-                                e.Graphics.DrawLines(pen, points.ToArray());
-                    }
+                    DrawLevel(e.Graphics, trade, levels[l], colors[l], l + 1, true, false, 8, min, max, w, h);
             }
             catch (Exception ex)
             {
