@@ -44,7 +44,7 @@ namespace EasyForecast
             for (int i = 0; i < glob.chartSplines.Count; i++)
                 checkedListBox1.Items.Add(glob.chartSplines[i].name + " " + glob.chartSplines[i].period, glob.chartSplines[i].check);
             fill = false;
-            int index = glob.selectedTrade == null ? -1 : listBox1.Items.IndexOf(new MarketTrade(glob.selectedTrade).ToString());
+            int index = glob.selectedTrade == null ? -1 : listBox1.Items.IndexOf(glob.selectedTrade);
             listBox1.SelectedIndex = index > -1 ? index : 0;
             glob.language.Load();
             glob.language.TranslateWind(glob.SelectedLanguage);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
 using Binance.Net.Objects;
-using EasyForecast;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
