@@ -45,7 +45,7 @@ namespace EasyForecast
                     glob = start.glob;
                     Application.Run(new Form1(glob, func));
 
-                    func.Save(Application.StartupPath + "\\app.settings", glob, false);
+                    func.Save(Path.Combine(Application.StartupPath, "app.settings"), glob, false);
 
                     if (glob.reboot)
                         Process.Start(Application.ExecutablePath);

@@ -64,22 +64,20 @@ namespace EasyForecast.Tests
         }
 
         [Fact]
-        public void LanguageComesFromLangXmlAndChoosingOneRestarts()
+        public void LanguageComesFromTheShippedLangXmlAndChoosingOneRestarts()
         {
-            //Language читает StartupPath + "\\data\\lang.xml" через XmlDocument, он понимает это как путь в папке data
+            //Language читает data/lang.xml рядом с программой, а программа здесь - хост тестов
             string dir = Path.Combine(Application.StartupPath, "data");
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "lang.xml"), "<Translates><Translate><lang>ru</lang><input>Markets</input><output>Рынки</output></Translate>" +
-                "<Translate><lang>ru</lang><input>Add</input><output>Добавить</output></Translate></Translates>");
+            File.Copy(Path.Combine("data", "lang.xml"), Path.Combine(dir, "lang.xml"), true);
             StartUp start = Make.LoadedStartUp();
             start.glob.SelectedLanguage = LanguageCollect.ru;
             Form1 form = new Form1(start.glob, start.func);
             form.Show();
             Directory.Delete(dir, true);
-
             Assert.Equal("Рынки", Make.Get<Label>(form, "label1").Text);
             Assert.Equal("Добавить", Make.Get<Button>(form, "button1").Text);
-            Assert.Equal("Indicator", Make.Get<Label>(form, "label3").Text);//перевода нет, сервис недоступен
+            Assert.Equal("Тренажёр", Make.Get<CheckBox>(form, "checkBox1").Text);
             Assert.Equal("Рынки", start.glob.language.Translate(LanguageCollect.ru, "Рынки"));
 
             Make.Get<ComboBox>(form, "comboBox4").SelectedItem = "Deutsch; de";

@@ -38,7 +38,7 @@ namespace EasyForecast
         private void tick(Object obj)
         {
             loaded = true;
-            glob = func.Load(Application.StartupPath + "\\app.settings");//загружаем настройки
+            glob = func.Load(System.IO.Path.Combine(Application.StartupPath, "app.settings"));//загружаем настройки
             //получаем список длоступных активов
             List <MarketTrade> allAcssets = func.client.GetAllPrices("");
             for (int i = 0;i< allAcssets.Count;i++)//добавляем что есть или что появилось

@@ -27,7 +27,7 @@ namespace EasyForecast
     public class Language
     {
         public List<string> allLang = new List<string>();
-        string path = Application.StartupPath + "\\data\\lang.xml";
+        string path = Path.Combine(Application.StartupPath, "data", "lang.xml");
         public Language()
         {
             allLang.Add("Azərbaycan; az");
