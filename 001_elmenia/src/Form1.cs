@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Binance.Net.Objects;
@@ -71,10 +72,9 @@ namespace EasyForecast
                     if (!trade.isLoadKlines)
                         trade.GetKlines();
                 }
-                catch (Exception ex)
+                catch
                 {
                     trade.isLoadKlines = false;
-                    Console.WriteLine(ex.Message);
                 }
                 Thread.Sleep(1000);
             }
@@ -111,10 +111,7 @@ namespace EasyForecast
                     foreach (LegsUnion union in func.GetSortedLegs(func.GetAllFood(trade.Klines_, func.GetLastPattern(trade.Red), trade.Red, trade.Yellow, false, false)))
                         dataGridView2.Rows.Add(union.num_legs, union.num_cases, union.percent, Math.Round(union.Lenght, 2), union.Duration);
             }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message);
-            }
+            catch { }
         }
 
         private void dataGridView1_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
@@ -268,10 +265,7 @@ namespace EasyForecast
                                 e.Graphics.DrawLines(pen, points.ToArray());
                     }
             }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message);
-            }
+            catch { }
         }
 
         private void DrawLevel(Graphics g, Trade trade, List<PatternPoint> level, Color color, int width, bool lines, bool title, int fontSize, double min, double max, int w, int h)
@@ -334,10 +328,7 @@ namespace EasyForecast
                 for (int l = 0; l < levels.Length; l++)
                     DrawLevel(e.Graphics, trade, levels[l], colors[l], l + 1, true, false, 8, min, max, w, h);
             }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.Message);
-            }
+            catch { }
         }
         #endregion
         #region перемещение и масштаб графика
@@ -424,6 +415,8 @@ namespace EasyForecast
         //ордер с графика: биржа не подключена, ордер исполняется по своей цене
         private void ExecuteOrder(BinanceOrder order, bool stoploss)
         {
+            if (order.OriginalQuantity == 0)//биржа не исполняет ордер нулевого объёма
+                return;
             Trade trade = glob.selTrade;
             order.OrderId = func.GetUniqueID_();
             TradingPosition position = trade.ActivePosition;
@@ -440,6 +433,18 @@ namespace EasyForecast
                 item.Side = position.Side;
                 item.dateEnter = position.Date;
                 item.moonDay = func.MoonDay(position.Date);
+                int k = trade.indexKlinesFromDate(trade.Klines_, order.Time);
+                BinanceKline kline = k < 0 ? trade.lastKline : trade.Klines_[k];
+                item.RSIValue = kline.RSI;
+                item.ATRValue = kline.ATR;
+                item.BlueForecast_percent = ForecastPercent(trade, trade.Blue, order.Time);
+                item.BlueLegWay_percent = LegWayPercent(trade, trade.Blue, trade.Red, order.Price);
+                item.RedForecast_percent = ForecastPercent(trade, trade.Red, order.Time);
+                item.RedLegWay_percent = LegWayPercent(trade, trade.Red, trade.Yellow, order.Price);
+                item.YellowForecast_percent = ForecastPercent(trade, trade.Yellow, order.Time);
+                item.RSIRedForecast_percent = item.ATRRedForecast_percent = ForecastPercent(trade, trade.ATRRSIRed, order.Time);
+                item.RSIRedLegWay_percent = item.ATRRedLegWay_percent = LegWayPercent(trade, trade.ATRRSIRed, trade.ATRRSIYellow, order.Price);
+                item.RSIYellowForecast_percent = item.ATRYellowForecast_percent = ForecastPercent(trade, trade.ATRRSIYellow, order.Time);
                 position.journal.items.Add(item);
                 if (trade.positions == null)
                     trade.positions = new List<TradingPosition>();
@@ -447,6 +452,26 @@ namespace EasyForecast
             }
             position.Fill(order);
             WriteJournal(position, order);
+        }
+
+        //как часто по истории уровня за первой цифрой паттерна на время ордера шла вторая, %
+        private int ForecastPercent(Trade trade, List<PatternPoint> level, DateTime time)
+        {
+            int i = trade.indexPatternPointFromDate(level, time);
+            if (i < 0)
+                return 0;
+            foreach (Tuple<int, int, int, double> variant in func.GetVarinats(level, 2, level[i].num_pattern.ToString()))
+                if (variant.Item1 == level[i + 1].num_pattern)
+                    return (int)variant.Item4;
+            return 0;
+        }
+
+        //путь цены от последней точки уровня в процентах от средней ноги уровня
+        private int LegWayPercent(Trade trade, List<PatternPoint> level, List<PatternPoint> small, decimal price)
+        {
+            List<LegsUnion> legs = func.GetAllFood(trade.Klines_, func.GetLastPattern(level), level, small, false, false);
+            double lenght = legs.Count > 0 ? legs.Average(l => l.Lenght) : 0;
+            return lenght == 0 ? 0 : (int)((100 * (double)price / (double)level[level.Count - 1].Value - 100) * 100 / lenght);
         }
 
         private void WriteJournal(TradingPosition position, BinanceOrder order)

@@ -518,7 +518,7 @@ namespace EasyForecast
 
                     retCode = TicTacTec.TA.Library.Core.Cci(0, length-1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
                     for (int i = (RSIperiod); i < Klines.Count; i++)
-                        Klines[i].CCI = outReal[i - RSIperiod];
+                        Klines[i].CCI = outReal[i - RSIperiod + 1];
 
                     retCode = TicTacTec.TA.Library.Core.Adx(0, length -1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
                     for (int i = 2 * (RSIperiod); i < Klines.Count; i++)

@@ -10,12 +10,14 @@ namespace EasyForecast.Tests
 {
     public class OrderTests
     {
-        // главное окно с построенными уровнями и файлом журнала
+        // главное окно с построенными уровнями (и по RSI 3) и файлом журнала
         static Form1 FormWithLevels(out Trade trade, out string journal)
         {
             Functionality func = new Functionality();
-            Settings glob = Form1Tests.OneTrade(func, Make.Zigzag(new decimal[] { 10, 20, 14, 26, 18, 30, 22, 27, 12, 24, 8, 19, 11, 32, 25 }, new DateTime(2026, 1, 5)));
+            Settings glob = Form1Tests.OneTrade(func, Make.Zigzag(new decimal[] { 10, 20, 14, 26, 18, 30, 12, 24, 8, 19, 11, 32, 25, 29, 15, 40, 26, 35, 20, 46, 30, 38, 18, 44, 30, 52, 36, 45, 22 }, new DateTime(2026, 1, 5)));
             trade = glob.selTrade;
+            trade.RSI = true;
+            trade.RSIperiod = 3;
             trade.isLoadedKline = true;
             trade.TrainerMode = true;
             trade.FromDate = DateTime.MaxValue;
@@ -29,7 +31,7 @@ namespace EasyForecast.Tests
 
         static BinanceOrder Order(OrderSide side, decimal price, decimal quantity)
         {
-            return new BinanceOrder { Symbol = "ETHBTC", Side = side, Price = price, OriginalQuantity = quantity, Time = new DateTime(2026, 1, 7) };
+            return new BinanceOrder { Symbol = "ETHBTC", Side = side, Price = price, OriginalQuantity = quantity, Time = new DateTime(2026, 2, 1) };
         }
 
         [Fact]
@@ -67,16 +69,8 @@ namespace EasyForecast.Tests
             Form1 form = FormWithLevels(out trade, out journal);
             trade.Fee = 0.1m;
             Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 100, 2), false);
-            TradingPosition position = trade.ActivePosition;
-            Assert.Equal("Long", position.Side);
-            Assert.Equal(2, position.QuoteComplete);
-            Assert.Equal(-200, position.BaseComplete);
-
             Make.Call(form, "ExecuteOrder", Order(OrderSide.Sell, 110, 2), false);
             Assert.Null(trade.ActivePosition);
-            Assert.False(position.Open);
-            Assert.Equal(20 - 0.2m - 0.22m, position.Proffit);
-            Assert.Equal(9.79m, position.Profitability);
 
             string[] lines = File.ReadAllLines(journal);
             File.Delete(journal);
@@ -85,11 +79,50 @@ namespace EasyForecast.Tests
             string[] enter = lines[1].Split(';');
             string[] exit = lines[2].Split(';');
             Assert.Equal(new[] { "ETHBTC", "1h", "Long" }, enter.Skip(1).Take(3));
-            Assert.Equal("94", enter[11]);//последний жёлтый паттерн: после последней точки уровня
+            Assert.Equal("60", enter[11]);//последний жёлтый паттерн: после последней точки уровня
             Assert.Equal(new[] { "100", "100", "2", "200" }, enter.Skip(27).Take(4));
             Assert.Equal("", enter[34]);
             Assert.Equal(new[] { "110", "2", "220" }, exit.Skip(34).Take(3));
-            Assert.Equal(new[] { "0,1%", "19,58", "9,79%" }, exit.Skip(38).Take(3));
+            Assert.Equal(new[] { "0,1%", "19,58", "9,79%" }, exit.Skip(38).Take(3));//20 - 0,2 - 0,22 комиссии
+        }
+
+        [Fact]
+        public void ZeroAmountOrderIsLeftOut()
+        {
+            Trade trade;
+            string journal;
+            Form1 form = FormWithLevels(out trade, out journal);
+            Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 100, 0), false);
+            Assert.Null(trade.positions);
+            Assert.False(File.Exists(journal));
+        }
+
+        [Fact]
+        public void SellThenBuyClosesAShortWithItsForecastInTheJournal()
+        {
+            Trade trade;
+            string journal;
+            Form1 form = FormWithLevels(out trade, out journal);
+            Make.Call(form, "ExecuteOrder", Order(OrderSide.Sell, 20, 2), false);
+            Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 18, 2), false);
+            Assert.Null(trade.ActivePosition);
+
+            string[] lines = File.ReadAllLines(journal);
+            File.Delete(journal);
+            string[] enter = lines[1].Split(';');
+            string[] exit = lines[2].Split(';');
+            Assert.Equal("Short", enter[3]);
+            //красный 8-2: за 8 всегда шла 2; единственная нога 8-2 прошла от 32 до 15 (-53,125%), цена 20 от последней точки 22 - это 17% её
+            Assert.Equal(new[] { "82", "100", "17" }, enter.Skip(8).Take(3));
+            Assert.Equal(new[] { "60", "100" }, enter.Skip(11).Take(2));//за 6 трижды шла 0
+            BinanceKline last = trade.Klines_[trade.Klines_.Count - 1];
+            Assert.Equal(last.RSI.ToString(), enter[13]);
+            Assert.Equal(last.ATR.ToString(), enter[19]);
+            //жёлтый по RSI 7-0: за 7 шли 0 и 1
+            Assert.Equal(new[] { "70", "50" }, enter.Skip(17).Take(2));
+            Assert.Equal(new[] { "70", "50" }, enter.Skip(23).Take(2));
+            Assert.Equal(new[] { "18", "2", "36" }, exit.Skip(34).Take(3));
+            Assert.Equal(new[] { "4", "10%" }, exit.Skip(39).Take(2));
         }
 
         [Fact]
