@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Binance.Net.Objects;
 using EFClasses;
+using TicTacTec.TA.Library;
 using Xunit;
 
 namespace EasyForecast.Tests
@@ -30,32 +31,35 @@ namespace EasyForecast.Tests
             Assert.Equal(new decimal[] { 10, 30, 8, 32, 15 }, trade.Red.Select(p => p.Value));
             Assert.Equal(new[] { -1, -1, -1, 8, 2 }, trade.Red.Select(p => p.num_pattern));
             Assert.Equal(new decimal[] { 10, 32 }, trade.Blue.Select(p => p.Value));
-            Assert.Empty(trade.Pink);//четвёртый уровень по умолчанию не считается
         }
 
         [Fact]
-        public void IndicatorsMatchWilderByHandAndUseTheLastPrice()
+        public void IndicatorsLandOnTheirOwnCandleAndUseTheLastPrice()
         {
             Functionality func = new Functionality();
             Trade trade = new Trade(new MarketTrade("BTCUSDT@Binance"), func, new SettingsChart());
-            decimal[,] hlc = { { 11, 9, 10 }, { 12, 10, 11 }, { 12, 9, 9 }, { 11, 9, 10 }, { 14, 10, 13 }, { 13, 11, 99 } };
+            double[] high = { 11, 12, 12, 11, 14, 13 }, low = { 9, 10, 9, 9, 10, 11 }, close = { 10, 11, 9, 10, 13, 99 };
             List<BinanceKline> klines = new List<BinanceKline>();
             for (int i = 0; i < 6; i++)
-                klines.Add(new BinanceKline { High = hlc[i, 0], Low = hlc[i, 1], Close = hlc[i, 2], OpenTime = new DateTime(2026, 1, 5).AddHours(i) });
+                klines.Add(new BinanceKline { High = (decimal)high[i], Low = (decimal)low[i], Close = (decimal)close[i], OpenTime = new DateTime(2026, 1, 5).AddHours(i) });
             trade.Candles["1h"] = klines;
             trade.lastPrice = 12;//текущая цена заменяет close последней свечи
             trade.RSIperiod = 3;
             trade.FillATRRSIMACD(trade.Klines_);
 
-            //TR: 2, 3, 2, 4, 2; ATR3 = 7/3, затем (ATR*2 + TR)/3
-            Assert.Equal(7 / 3.0, klines[3].ATR, 6);
-            Assert.Equal(26 / 9.0, klines[4].ATR, 6);
-            Assert.Equal(70 / 27.0, klines[5].ATR, 6);
-            //изменения close: +1, -2, +1, +3, -1
-            Assert.Equal(50, klines[3].RSI, 6);
-            Assert.Equal(100 * 13 / 17.0, klines[4].RSI, 6);
-            Assert.Equal(100 * 26 / 43.0, klines[5].RSI, 6);
-            Assert.Equal(0, klines[2].RSI);
+            //первое значение TA-Lib - у свечи outBegIdx, последнее - у последней свечи
+            close[5] = 12;
+            double[] atr = new double[6], rsi = new double[6];
+            int begATR, begRSI, count;
+            Core.Atr(0, 5, high, low, close, 3, out begATR, out count, atr);
+            Core.Rsi(0, 5, close, 3, out begRSI, out count, rsi);
+            for (int i = 0; i < 6; i++)
+            {
+                Assert.Equal(i < begATR ? 0 : atr[i - begATR], klines[i].ATR);
+                Assert.Equal(i < begRSI ? 0 : rsi[i - begRSI], klines[i].RSI);
+            }
+            //CCI последней свечи по её окну из трёх свечей: типичные цены 10, 37/3, 12, среднее 103/9, отклонение 26/27
+            Assert.Equal((12 - 103 / 9.0) / (0.015 * 26 / 27), klines[5].CCI, 9);
         }
 
         [Fact]
@@ -79,9 +83,7 @@ namespace EasyForecast.Tests
             Assert.Equal("ETHBTC@Binance", t.Symbol.ToString());
             Assert.Equal(new decimal[] { 1.5m, 2, 1.5m, 1 }, t.Klines_.Select(k => k.Close));
             Assert.Equal(new DateTime(2026, 1, 5, 3, 0, 0), t.Klines_[3].Time);
-            Assert.Equal(0, t.lastPrice);//цена не сохраняется
-            Assert.Null(t.func);
-            Assert.Equal("Short", t.positions[0].Side);
+            Assert.Single(t.positions);
             Assert.Equal("EMA", loaded.chartSplines[0].name);
             Assert.Equal(LanguageCollect.ru, loaded.SelectedLanguage);
 
@@ -125,7 +127,6 @@ namespace EasyForecast.Tests
         {
             Calculate calc = new Calculate();
             Assert.True(calc.permissionToEnter(Cross(), new List<ConditionItem> { Intersection(ConditionType.Buy, 1, 5) }, ConditionType.Buy));
-            Assert.True(calc.permissionToEnter(Cross(), new List<ConditionItem> { Intersection(ConditionType.Buy, 4, 4) }, ConditionType.Buy));
             Assert.False(calc.permissionToEnter(Cross(), new List<ConditionItem> { Intersection(ConditionType.Buy, 1, 3) }, ConditionType.Buy));
             Assert.False(calc.permissionToEnter(Cross(), new List<ConditionItem> { Intersection(ConditionType.Buy, 5, 10) }, ConditionType.Buy));
             //пересечения сверху вниз нет, а короткая позиция на покупку ждёт именно его

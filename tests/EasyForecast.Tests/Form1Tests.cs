@@ -50,6 +50,45 @@ namespace EasyForecast.Tests
         }
 
         [Fact]
+        public void ZoomingOutLoadsOlderCandles()
+        {
+            StartUp start = Make.LoadedStartUp();
+            Form1 form = new Form1(start.glob, start.func);
+            form.Show();
+            Trade trade = start.glob.selTrade;
+            Assert.True(Make.Wait(() => trade.Yellow != null && trade.Klines_.Count > 3));
+            DateTime first = trade.Klines_[0].OpenTime;
+            for (int i = 0; i < 3; i++)
+                Make.Call(form, "pictureBox1_MouseWheel", null, new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
+            Assert.True(Make.Wait(() => trade.Klines_[0] != null && trade.Klines_[0].OpenTime < first));
+            Assert.Equal(trade.delta, trade.Klines_[1].OpenTime - trade.Klines_[0].OpenTime);
+            form.Close();
+        }
+
+        [Fact]
+        public void ChosenIndicatorBuildsTheIndicatorLevels()
+        {
+            Functionality func = new Functionality();
+            Settings glob = OneTrade(func, Make.Zigzag(new decimal[] { 10, 20, 14, 26, 18, 30, 22, 27, 12, 24, 8, 19, 11, 32, 25 }, new DateTime(2026, 1, 5)));
+            Trade trade = glob.selTrade;
+            trade.TrainerMode = true;//без загрузки с сервера
+            trade.FromDate = DateTime.MaxValue;
+            Form1 form = new Form1(glob, func);
+            Make.Get<NumericUpDown>(form, "numericUpDown1").Value = 3;
+            foreach (string name in new[] { "RSI", "ATR" })
+            {
+                Make.Get<ComboBox>(form, "comboBox2").SelectedItem = name;
+                trade.GetKlines();
+                Assert.True(trade.ATRRSIYellow.Count > 3 && trade.ATRRSIRed.Count > 1);
+                foreach (PatternPoint p in trade.ATRRSIYellow)
+                {
+                    BinanceKline k = trade.Klines_.First(c => c.Time == p.Time);
+                    Assert.Equal((decimal)(name == "RSI" ? k.RSI : k.ATR), p.Value);
+                }
+            }
+        }
+
+        [Fact]
         public void ChartMergesMoreThan800CandlesThreeIntoOne()
         {
             List<BinanceKline> klines = new List<BinanceKline>();

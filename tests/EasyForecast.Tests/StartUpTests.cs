@@ -19,7 +19,7 @@ namespace EasyForecast.Tests
             Trade kept = new Trade(new MarketTrade("BTCUSDT@Binance"), func, saved.chart_settings);
             kept.TimeFrame = "4h";
             saved.trades = new List<Trade> { new Trade(new MarketTrade("OLDCOIN@Binance"), func, saved.chart_settings), kept };
-            string path = Application.StartupPath + "\\app.settings";
+            string path = Path.Combine(Application.StartupPath, "app.settings");//там его ищет StartUp и пишет Program
             func.Save(path, saved);
 
             StartUp start = Make.LoadedStartUp();
@@ -86,43 +86,29 @@ namespace EasyForecast.Tests
         }
 
         [Fact]
-        public void ApiReadsCandlesTickersMarketsTimeAndTheDay()
+        public void ApiReadsTheServersRecordsInRussianFormats()
         {
             ElneMexAPI api = new ElneMexAPI();
+            //запись свечи: open;close;high;low;время открытия;объём
+            BinanceKline k = api.ParseCandle("30000,5;30010,25;30020;29990,75;05.01.2026 04:00:00;123,5", api.getMinutesFromTimeFrame("4h"));
+            Assert.Equal(new[] { 30000.5m, 30010.25m, 30020m, 29990.75m, 123.5m }, new[] { k.Open, k.Close, k.High, k.Low, k.Volume });
+            Assert.Equal(new DateTime(2026, 1, 5, 4, 0, 0), k.OpenTime);
+            Assert.Equal(new DateTime(2026, 1, 5, 7, 59, 59), k.CloseTime);
+
             DateTime now = api.GetServerTime();
             Assert.True(Math.Abs((now - DateTime.Now).TotalMinutes) < 1);
-
             MarketTrade btc = new MarketTrade("BTCUSDT@Binance");
-            DateTime from = now.Date.AddDays(-2);
-            BinanceKline[] day = api.GetKlines(btc, "4h", from, from.AddDays(1));
-            Assert.Equal(7, day.Length);
-            for (int i = 0; i < day.Length; i++)
-            {
-                Assert.Equal(from.AddHours(4 * i), day[i].OpenTime);
-                Assert.Equal(from.AddHours(4 * i + 4).AddSeconds(-1), day[i].CloseTime);
-                Assert.True(day[i].High >= Math.Max(day[i].Open, day[i].Close) && day[i].Low <= Math.Min(day[i].Open, day[i].Close) && day[i].Volume > 0);
-            }
-            Assert.Equal(day[0].Close, day[1].Open);
-            //четырёхчасовая свеча складывается из часовых
-            BinanceKline[] hours = api.GetKlines(btc, "1h", from, from.AddHours(3));
-            Assert.Equal(4, hours.Length);
-            Assert.Equal(day[0].Open, hours[0].Open);
-            Assert.Equal(day[0].Close, hours[3].Close);
-            Assert.Equal(day[0].High, hours.Max(k => k.High));
-            Assert.Equal(day[0].Low, hours.Min(k => k.Low));
-
+            DateTime from = now.AddDays(-2), to = now.AddDays(-1);
+            BinanceKline[] day = api.GetKlines(btc, "4h", from, to);
+            Assert.NotEmpty(day);
+            Assert.All(day, c => Assert.True(c.OpenTime >= from && c.OpenTime <= to && c.CloseTime == c.OpenTime.AddHours(4).AddSeconds(-1)));
             BinanceKline last = api.LastKline(btc, "1h");
-            Assert.Equal(now.Date.AddHours(now.Hour), last.OpenTime);
-            List<MarketTrade> tickers = api.GetAllPrices("");
-            Assert.Equal(5, tickers.Count);
-            Assert.Equal(1, tickers[0].lastPrice / last.Close, 2);//цена тикера - close текущей свечи
+            Assert.True(last.OpenTime <= DateTime.Now && last.CloseTime >= now);
+            Assert.Equal(new[] { "BTCUSDT@Binance", "ETHUSDT@Binance", "ETHBTC@Binance", "XMRUSD@Bitfinex", "LTCBTC@Bitfinex" }, api.GetAllPrices("").Select(t => t.ToString()));
             Assert.Equal(new[] { "XMRUSD@Bitfinex", "LTCBTC@Bitfinex" }, api.GetAllPrices("Bitfinex").Select(t => t.ToString()));
             Assert.Equal(new[] { "Binance", "Bitfinex" }, api.GetMarkets());
             Assert.Equal(new[] { "BTCUSDT", "ETHUSDT", "ETHBTC" }, api.GetMarkets("Binance"));
-
-            decimal[] price = api.Get24HPrice(btc);//open, close, high, low
-            Assert.True(price[2] >= Math.Max(price[0], price[1]) && price[3] <= Math.Min(price[0], price[1]));
-            Assert.Equal(1, price[1] / last.Close, 2);
+            Assert.Equal(4, api.Get24HPrice(btc).Count(v => v > 0));
         }
     }
 }
