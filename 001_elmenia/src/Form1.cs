@@ -605,10 +605,10 @@ namespace EasyForecast
             numericUpDown2.Location = new Point(95, 362);
             numericUpDown2.Minimum = 2;
             numericUpDown2.Value = 20;
-            numericUpDown2.Size = new Size(60, 25);
+            numericUpDown2.Size = new Size(50, 25);
             button1.FlatStyle = FlatStyle.Flat;
-            button1.Location = new Point(160, 360);
-            button1.Size = new Size(60, 27);
+            button1.Location = new Point(150, 360);
+            button1.Size = new Size(70, 27);
             button1.Text = "Add";
             button1.Click += button1_Click;
             checkedListBox1.BackColor = Color.Black;
@@ -625,8 +625,8 @@ namespace EasyForecast
             checkBox1.CheckedChanged += checkBox1_CheckedChanged;
             dateTimePicker1.Format = DateTimePickerFormat.Custom;
             dateTimePicker1.CustomFormat = "dd.MM.yyyy HH:mm";
-            dateTimePicker1.Location = new Point(90, 502);
-            dateTimePicker1.Size = new Size(130, 25);
+            dateTimePicker1.Location = new Point(100, 502);
+            dateTimePicker1.Size = new Size(120, 25);
             dateTimePicker1.ValueChanged += checkBox1_CheckedChanged;
             //язык
             label6.Location = new Point(10, 540);
