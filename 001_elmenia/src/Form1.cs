@@ -443,7 +443,8 @@ namespace EasyForecast
                 item.RedLegWay_percent = LegWayPercent(trade, trade.Red, trade.Yellow, order.Price);
                 item.YellowForecast_percent = ForecastPercent(trade, trade.Yellow, order.Time);
                 item.RSIRedForecast_percent = item.ATRRedForecast_percent = ForecastPercent(trade, trade.ATRRSIRed, order.Time);
-                item.RSIRedLegWay_percent = item.ATRRedLegWay_percent = LegWayPercent(trade, trade.ATRRSIRed, trade.ATRRSIYellow, order.Price);
+                item.RSIRedLegWay_percent = trade.RSI ? LegWayPercent(trade, trade.ATRRSIRed, trade.ATRRSIYellow, (decimal)kline.RSI) : 0;//уровни индикатора - в его значениях
+                item.ATRRedLegWay_percent = trade.ATR ? LegWayPercent(trade, trade.ATRRSIRed, trade.ATRRSIYellow, (decimal)kline.ATR) : 0;
                 item.RSIYellowForecast_percent = item.ATRYellowForecast_percent = ForecastPercent(trade, trade.ATRRSIYellow, order.Time);
                 position.journal.items.Add(item);
                 if (trade.positions == null)
@@ -466,7 +467,7 @@ namespace EasyForecast
             return 0;
         }
 
-        //путь цены от последней точки уровня в процентах от средней ноги уровня
+        //путь цены (или значения индикатора) от последней точки уровня в процентах от средней ноги уровня
         private int LegWayPercent(Trade trade, List<PatternPoint> level, List<PatternPoint> small, decimal price)
         {
             List<LegsUnion> legs = func.GetAllFood(trade.Klines_, func.GetLastPattern(level), level, small, false, false);

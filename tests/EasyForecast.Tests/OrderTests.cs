@@ -14,7 +14,7 @@ namespace EasyForecast.Tests
         static Form1 FormWithLevels(out Trade trade, out string journal)
         {
             Functionality func = new Functionality();
-            Settings glob = Form1Tests.OneTrade(func, Make.Zigzag(new decimal[] { 10, 20, 14, 26, 18, 30, 12, 24, 8, 19, 11, 32, 25, 29, 15, 40, 26, 35, 20, 46, 30, 38, 18, 44, 30, 52, 36, 45, 22 }, new DateTime(2026, 1, 5)));
+            Settings glob = Form1Tests.OneTrade(func, Make.Zigzag(new decimal[] { 10, 20, 14, 26, 18, 30, 12, 24, 8, 19, 11, 32, 25, 29, 15, 40, 26, 35, 20, 46, 30, 38, 18, 44, 30, 52, 36, 45, 22, 42 }, new DateTime(2026, 1, 5)));
             trade = glob.selTrade;
             trade.RSI = true;
             trade.RSIperiod = 3;
@@ -79,7 +79,7 @@ namespace EasyForecast.Tests
             string[] enter = lines[1].Split(';');
             string[] exit = lines[2].Split(';');
             Assert.Equal(new[] { "ETHBTC", "1h", "Long" }, enter.Skip(1).Take(3));
-            Assert.Equal("60", enter[11]);//последний жёлтый паттерн: после последней точки уровня
+            Assert.Equal("07", enter[11]);//последний жёлтый паттерн: после последней точки уровня
             Assert.Equal(new[] { "100", "100", "2", "200" }, enter.Skip(27).Take(4));
             Assert.Equal("", enter[34]);
             Assert.Equal(new[] { "110", "2", "220" }, exit.Skip(34).Take(3));
@@ -103,7 +103,9 @@ namespace EasyForecast.Tests
             Trade trade;
             string journal;
             Form1 form = FormWithLevels(out trade, out journal);
-            Make.Call(form, "ExecuteOrder", Order(OrderSide.Sell, 20, 2), false);
+            BinanceOrder sell = Order(OrderSide.Sell, 20, 2);
+            sell.Time = new DateTime(2026, 1, 7, 8, 0, 0);//предпоследняя свеча
+            Make.Call(form, "ExecuteOrder", sell, false);
             Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 18, 2), false);
             Assert.Null(trade.ActivePosition);
 
@@ -114,13 +116,17 @@ namespace EasyForecast.Tests
             Assert.Equal("Short", enter[3]);
             //красный 8-2: за 8 всегда шла 2; единственная нога 8-2 прошла от 32 до 15 (-53,125%), цена 20 от последней точки 22 - это 17% её
             Assert.Equal(new[] { "82", "100", "17" }, enter.Skip(8).Take(3));
-            Assert.Equal(new[] { "60", "100" }, enter.Skip(11).Take(2));//за 6 трижды шла 0
-            BinanceKline last = trade.Klines_[trade.Klines_.Count - 1];
-            Assert.Equal(last.RSI.ToString(), enter[13]);
-            Assert.Equal(last.ATR.ToString(), enter[19]);
-            //жёлтый по RSI 7-0: за 7 шли 0 и 1
-            Assert.Equal(new[] { "70", "50" }, enter.Skip(17).Take(2));
-            Assert.Equal(new[] { "70", "50" }, enter.Skip(23).Take(2));
+            Assert.Equal(new[] { "07", "25" }, enter.Skip(11).Take(2));//за 0 шли 7, 8, 8, 8
+            BinanceKline kline = trade.Klines_[trade.Klines_.Count - 2];
+            Assert.Equal(kline.RSI.ToString(), enter[13]);
+            Assert.Equal(kline.ATR.ToString(), enter[19]);
+            //красный по RSI 0-7: обе ноги 0-7 на истории (19,60 -> 79,14 и 20,31 -> 76,89) прошли в среднем +291,16%;
+            //RSI свечи 47,60 от последней точки 65,67 - это -27,51%, т.е. -9% средней ноги; уровни строит RSI, столбец ATR - 0
+            Assert.Equal(new[] { "07", "100", "-9" }, enter.Skip(14).Take(3));
+            Assert.Equal(new[] { "07", "100", "0" }, enter.Skip(20).Take(3));
+            //жёлтый по RSI 0-8: за 0 шли 7, 7, 8, 8, 8
+            Assert.Equal(new[] { "08", "60" }, enter.Skip(17).Take(2));
+            Assert.Equal(new[] { "08", "60" }, enter.Skip(23).Take(2));
             Assert.Equal(new[] { "18", "2", "36" }, exit.Skip(34).Take(3));
             Assert.Equal(new[] { "4", "10%" }, exit.Skip(39).Take(2));
         }
