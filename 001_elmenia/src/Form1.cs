@@ -67,7 +67,14 @@ namespace EasyForecast
                     {
                         TradingPosition position = glob.trades[i].ActivePosition;
                         if (position != null && position.CheckStopLoss(glob.trades[i].lastPrice))
-                            WriteJournal(position, position.StopLoss);
+                            try
+                            {
+                                WriteJournal(position, position.StopLoss);
+                            }
+                            catch (Exception ex)//позиция уже закрыта стоп-лоссом, а строки в журнале нет
+                            {
+                                BeginInvoke(new Action(() => MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error)));
+                            }
                     }
                     if (!trade.isLoadKlines)
                         trade.GetKlines();
@@ -111,7 +118,10 @@ namespace EasyForecast
                     foreach (LegsUnion union in func.GetSortedLegs(func.GetAllFood(trade.Klines_, func.GetLastPattern(trade.Red), trade.Red, trade.Yellow, false, false)))
                         dataGridView2.Rows.Add(union.num_legs, union.num_cases, union.percent, Math.Round(union.Lenght, 2), union.Duration);
             }
-            catch { }
+            catch
+            {
+                shownLevel = null;//не построились - повторим на следующем тике
+            }
         }
 
         private void dataGridView1_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 
@@ -72,7 +73,7 @@ namespace EasyForecast
             if (this.order.Side == OrderSide.Sell)
             {
                 if (this.glob.selTrade.ActivePosition == null)
-                    this.linkLabel1.Text = Math.Round(this.glob.selTrade.BalanceBase * this.order.Price, 8).ToString() + " " + this.label6.Text;
+                    this.linkLabel1.Text = (this.order.Price == 0 ? 0 : Math.Round(this.glob.selTrade.BalanceBase / this.order.Price, 8)).ToString() + " " + this.label6.Text;
                 else
                     this.linkLabel1.Text = this.glob.selTrade.ActivePosition.FreeQuote.ToString() + " " + this.label6.Text;
                 this.textBox1.Text = Math.Round(this.order.Price, 8).ToString();
@@ -133,11 +134,11 @@ namespace EasyForecast
                     this.manualenter = true;
                     if (this.order.Side == OrderSide.Buy)
                     {
-                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace('.', ',')) * double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace(',', '.'), CultureInfo.InvariantCulture) * double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                     }
                     if (this.order.Side == OrderSide.Sell)
                     {
-                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace('.', ',')) * double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace(',', '.'), CultureInfo.InvariantCulture) * double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                     }
                     this.manualenter = false;
                 }
@@ -161,11 +162,11 @@ namespace EasyForecast
                     this.manualenter = true;
                     if (this.order.Side == OrderSide.Buy)
                     {
-                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace('.', ',')) * double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace(',', '.'), CultureInfo.InvariantCulture) * double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                     }
                     if (this.order.Side == OrderSide.Sell)
                     {
-                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace('.', ',')) * double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                        this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace(',', '.'), CultureInfo.InvariantCulture) * double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                     }
                     this.manualenter = false;
                 }
@@ -189,11 +190,11 @@ namespace EasyForecast
                     this.manualenter = true;
                     if (this.order.Side == OrderSide.Buy)
                     {
-                        this.textBox2.Text = Math.Round(double.Parse(this.textBox3.Text.Replace('.', ',')) / double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                        this.textBox2.Text = Math.Round(double.Parse(this.textBox3.Text.Replace(',', '.'), CultureInfo.InvariantCulture) / double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                     }
                     if (this.order.Side == OrderSide.Sell)
                     {
-                        this.textBox2.Text = Math.Round(double.Parse(this.textBox3.Text.Replace('.', ',')) / double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                        this.textBox2.Text = Math.Round(double.Parse(this.textBox3.Text.Replace(',', '.'), CultureInfo.InvariantCulture) / double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                     }
                     this.manualenter = false;
                 }
@@ -215,13 +216,13 @@ namespace EasyForecast
                 this.manualenter = true;
                 if (this.order.Side == OrderSide.Buy)
                 {
-                    this.textBox3.Text = glob.selTrade.ActivePosition.FreeBase.ToString();
-                    this.textBox2.Text = Math.Round(double.Parse(this.textBox3.Text.Replace('.', ',')) / double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                    this.textBox3.Text = (glob.selTrade.ActivePosition == null ? glob.selTrade.BalanceBase : glob.selTrade.ActivePosition.FreeBase).ToString();
+                    this.textBox2.Text = Math.Round(double.Parse(this.textBox3.Text.Replace(',', '.'), CultureInfo.InvariantCulture) / double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                 }
                 if (this.order.Side == OrderSide.Sell)
                 {
-                    this.textBox2.Text = glob.selTrade.ActivePosition.FreeQuote.ToString();
-                    this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace('.', ',')) * double.Parse(this.textBox1.Text.Replace('.', ',')), 8).ToString();
+                    this.textBox2.Text = (glob.selTrade.ActivePosition == null ? (this.order.Price == 0 ? 0 : Math.Round(glob.selTrade.BalanceBase / this.order.Price, 8)) : glob.selTrade.ActivePosition.FreeQuote).ToString();
+                    this.textBox3.Text = Math.Round(double.Parse(this.textBox2.Text.Replace(',', '.'), CultureInfo.InvariantCulture) * double.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture), 8).ToString();
                 }
                 this.manualenter = false;
             }
@@ -240,8 +241,8 @@ namespace EasyForecast
             {
                 if (MessageBox.Show("You want to place an " + order.Side.ToString() + " order of " + textBox2.Text + " " + Quote_  + " at a price of " + textBox1.Text + " " + Base_ + " for a sum of " + textBox3.Text + " " + Base_ + "?", "",MessageBoxButtons.YesNo,MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    decimal price = decimal.Parse(this.textBox1.Text.Replace('.', ','));
-                    decimal amount = decimal.Parse(this.textBox2.Text.Replace('.', ','));
+                    decimal price = decimal.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture);
+                    decimal amount = decimal.Parse(this.textBox2.Text.Replace(',', '.'), CultureInfo.InvariantCulture);
 
                     if (this.order.Side==OrderSide.Buy)
                     {
@@ -259,8 +260,8 @@ namespace EasyForecast
                     }
 
                     this.order.Time = func.DateTimeServer;
-                    this.order.OriginalQuantity = decimal.Parse(this.textBox2.Text.Replace('.', ','));
-                    this.order.Price = decimal.Parse(this.textBox1.Text.Replace('.', ','));
+                    this.order.OriginalQuantity = decimal.Parse(this.textBox2.Text.Replace(',', '.'), CultureInfo.InvariantCulture);
+                    this.order.Price = decimal.Parse(this.textBox1.Text.Replace(',', '.'), CultureInfo.InvariantCulture);
                     this.order.Status = OrderStatus.New;
                     if (this.STOPLOSS)
                         this.order.StopPrice = this.order.Price;

@@ -188,7 +188,7 @@ namespace EasyForecast
                         List<BinanceKline> newKlines = new List<BinanceKline>();
                         for (int j = 0; j < ret.Count; j++)
                         {
-                            if (Klines[j] != null)
+                            if (ret[j] != null)
                             {
                                 BinanceKline b = new BinanceKline();
                                 b.Close = ret[j].Close;
@@ -894,28 +894,28 @@ namespace EasyForecast
             var atrrsiBluePointFromDate = indexPatternPointFromDate(ATRRSIBlue, datetime);
             var atrrsiRedPointFromDate = indexPatternPointFromDate(ATRRSIRed, datetime);
             var atrrsiYellowPointFromDate = indexPatternPointFromDate(ATRRSIYellow, datetime);
-            if (Blue.Count > 0)
+            if (Blue.Count > 1)
                 ret.BluePattern = Blue[bluePointFromDate].num_pattern.ToString() +
                     Blue[bluePointFromDate + 1].num_pattern.ToString();
-            if (Red.Count > 0)
+            if (Red.Count > 1)
                 ret.RedPattern = Red[redPointFromDate].num_pattern.ToString() +
                     Red[redPointFromDate + 1].num_pattern.ToString();
-            if (Yellow.Count > 0)
+            if (Yellow.Count > 1)
                 ret.YellowPattern = Yellow[yellowPointFromDate].num_pattern.ToString() +
                     Yellow[yellowPointFromDate + 1].num_pattern.ToString();
 
-            if (ATRRSIRed.Count > 0)
+            if (ATRRSIRed.Count > 1)
                 ret.RSIRedPattern = ATRRSIRed[atrrsiRedPointFromDate].num_pattern.ToString() +
                     ATRRSIRed[atrrsiRedPointFromDate + 1].num_pattern.ToString();
-            if (ATRRSIYellow.Count > 0)
+            if (ATRRSIYellow.Count > 1)
                 ret.RSIYellowPattern = ATRRSIYellow[atrrsiYellowPointFromDate].num_pattern.ToString() +
                     ATRRSIYellow[atrrsiYellowPointFromDate + 1].num_pattern.ToString();
 
 
-            if (ATRRSIRed.Count > 0)
+            if (ATRRSIRed.Count > 1)
                 ret.ATRRedPattern = ATRRSIRed[atrrsiRedPointFromDate].num_pattern.ToString() +
                     ATRRSIRed[atrrsiRedPointFromDate + 1].num_pattern.ToString();
-            if (ATRRSIYellow.Count > 0)
+            if (ATRRSIYellow.Count > 1)
                 ret.ATRYellowPattern = ATRRSIYellow[atrrsiYellowPointFromDate].num_pattern.ToString() +
                     ATRRSIYellow[atrrsiYellowPointFromDate + 1].num_pattern.ToString();
             return ret;
@@ -926,7 +926,7 @@ namespace EasyForecast
             int ret = -1;
             for (int i = 0; i < klines.Count-1; i++)
             {
-                if (klines[0] != null)
+                if (klines[i] != null)
                     if (klines[i].Time <= dt && klines[i + 1].Time > dt)
                     {
                         ret = i;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 using Xunit;
@@ -48,6 +49,13 @@ namespace EasyForecast.Tests
             Assert.Equal(100, yellow[1].Пт);
             //красный уровень: после 2-4 шли 2 и 9
             Assert.Equal(new[] { 50, 50 }, rows.Where(r => r.color == Color.Red).Select(r => r.forecast_percent));
+            //без образца берутся два последних паттерна уровня
+            Functionality func = new Functionality();
+            Assert.Equal(func.GetVarinats(trade.Yellow, 3, "35"), func.GetVarinats(trade.Yellow, 3));
+
+            //свеча на завтра: за красной в среду шла зелёная (свеча 2 за свечой 1), зелёная за ней (свеча 3) не в счёт
+            List<BinanceKline> days = Enumerable.Range(0, 14).Select(i => Make.Kline(100 + i % 2, 101 - i % 2, new DateTime(2026, 1, 5).AddDays(i), 1440)).ToList();
+            Assert.Equal(Tuple.Create(true, 1, 100d), func.NextCandle(days, DayOfWeek.Wednesday, 1));
         }
 
         [Fact]
@@ -61,6 +69,12 @@ namespace EasyForecast.Tests
             Assert.Equal(2, grid.Rows.Count);
             Assert.Equal(new object[] { 1, 1, 33, 20d, TimeSpan.FromDays(1) }, grid.Rows[0].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
             Assert.Equal(new object[] { 3, 2, 66, 15d, TimeSpan.FromDays(3) }, grid.Rows[1].Cells.Cast<DataGridViewCell>().Select(c => c.Value));
+
+            Functionality func = new Functionality();
+            //паттерн из трёх цифр: 2-4-2 дважды, последняя нога - его 4-2; окно у конца уровня не выходит за него
+            Assert.Equal(new[] { 4, 6 }, func.GetAllFood(trade.Klines_, "2-4-2", trade.Red, trade.Yellow, true, false).Select(l => l.Time.Day - 5));
+            //без младшего уровня число ног неизвестно (0) - такие ноги не группируются
+            Assert.Empty(func.GetSortedLegs(func.GetAllFood(trade.Klines_, func.GetLastPattern(trade.Red), trade.Red, null, false, false)));
         }
 
         [Fact]
@@ -75,6 +89,9 @@ namespace EasyForecast.Tests
             Form1 form = new Form1(start.glob, start.func);
             form.Show();
             Directory.Delete(dir, true);
+            start.glob.language.TranslateWind(start.glob.SelectedLanguage);//второй перевод - только элементы открытых форм
+            List<Control> parsed = (List<Control>)typeof(Language).GetField("RetCtrls", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Equal(parsed.Count, parsed.Distinct().Count());
             Assert.Equal("Рынки", Make.Get<Label>(form, "label1").Text);
             Assert.Equal("Добавить", Make.Get<Button>(form, "button1").Text);
             Assert.Equal("Тренажёр", Make.Get<CheckBox>(form, "checkBox1").Text);

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 using Xunit;
@@ -99,19 +101,24 @@ namespace EasyForecast.Tests
                 k.Low -= i % 3;
                 klines.Add(k);
             }
-            Trade trade = OneTrade(new Functionality(), klines).selTrade;
+            Trade trade = OneTrade(new Functionality(), klines.ToList()).selTrade;
 
-            List<BinanceKline> chart = trade.GetKlinesForChart();
-            Assert.Equal(300, chart.Count);
-            for (int i = 0; i < 300; i++)
+            for (int pass = 0; pass < 2; pass++)
             {
-                List<BinanceKline> three = klines.GetRange(3 * i, 3);
-                Assert.Equal(three[0].Open, chart[i].Open);
-                Assert.Equal(three[2].Close, chart[i].Close);
-                Assert.Equal(three.Max(k => k.High), chart[i].High);
-                Assert.Equal(three.Min(k => k.Low), chart[i].Low);
-                Assert.Equal(three[0].OpenTime, chart[i].Time);
-                Assert.Equal(three[2].CloseTime, chart[i].CloseTime);
+                if (pass == 1)
+                    trade.Candles["1h"].Insert(0, null);//старые свечи не загрузились
+                List<BinanceKline> chart = trade.GetKlinesForChart();
+                Assert.Equal(300, chart.Count);
+                for (int i = 0; i < 300; i++)
+                {
+                    List<BinanceKline> three = klines.GetRange(3 * i, 3);
+                    Assert.Equal(three[0].Open, chart[i].Open);
+                    Assert.Equal(three[2].Close, chart[i].Close);
+                    Assert.Equal(three.Max(k => k.High), chart[i].High);
+                    Assert.Equal(three.Min(k => k.Low), chart[i].Low);
+                    Assert.Equal(three[0].OpenTime, chart[i].Time);
+                    Assert.Equal(three[2].CloseTime, chart[i].CloseTime);
+                }
             }
         }
 
@@ -151,20 +158,35 @@ namespace EasyForecast.Tests
             Make.Get<ComboBox>(form, "comboBox3").SelectedItem = "EMA";
             Make.Call(form, "button1_Click", null, EventArgs.Empty);
             Make.Get<CheckedListBox>(form, "checkedListBox1").SetItemChecked(1, false);
+            Make.Get<ComboBox>(form, "comboBox3").SelectedItem = "Moon";
+            Make.Call(form, "button1_Click", null, EventArgs.Empty);
 
-            using (Bitmap bitmap = new Bitmap(1040, 470))
-            using (Graphics g = Graphics.FromImage(bitmap))
-                Make.Call(form, "pictureBox1_Paint", null, new PaintEventArgs(g, new Rectangle(0, 0, 1040, 470)));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");//месяц в датах идёт первым
+            try
+            {
+                using (Bitmap bitmap = new Bitmap(1040, 470))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    Make.Call(form, "pictureBox1_Paint", null, new PaintEventArgs(g, new Rectangle(0, 0, 1040, 470)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             ChartSpline sma = glob.chartSplines[0];
             Assert.Equal("SMA", sma.name);
             Assert.True(sma.check);
             Assert.Equal((klines[0].High + klines[0].Low + klines[1].High + klines[1].Low + klines[2].High + klines[2].Low) / 6, sma.Y[0], 6);
-            Assert.Equal(klines.Count - 3, sma.Y.Count);
+            //первое значение - у третьей свечи, последнее - у последней, с текущей ценой
+            Assert.Equal(klines.Count - 2, sma.Y.Count);
+            Assert.Equal(klines[2].Time, sma.X[0]);
             Assert.Equal(klines[9].Time, sma.X[sma.X.Count - 1]);
+            Assert.Equal((klines[7].High + klines[7].Low + klines[8].High + klines[8].Low) / 6 + 29m / 3, sma.Y[sma.Y.Count - 1], 6);
             Assert.Null(trade.Candles["1h"][0]);//Fill получил копию
             Assert.False(glob.chartSplines[1].check);
             Assert.Empty(glob.chartSplines[1].Y);
+            Assert.Equal(klines.Select(k => k.Time), glob.chartSplines[2].X);//фаза луны - у каждой свечи
         }
     }
 }

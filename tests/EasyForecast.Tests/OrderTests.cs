@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 using Xunit;
@@ -58,7 +60,29 @@ namespace EasyForecast.Tests
             Assert.Equal(Color.DarkGoldenrod, price.BackColor);
             price.Text = "0,25";
             Assert.True(Make.Get<Button>(post, "button2").Enabled);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");//культура с точкой: запятая - тоже дробная часть
+            try
+            {
+                price.Text = "0,5";
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal("10", total.Text);
             post.Close();
+
+            //позиции нет: ссылка показывает баланс (у продажи - в монетах по цене) и переносит его в ордер
+            glob.selTrade.BalanceBase = 2;
+            foreach (OrderSide side in new[] { OrderSide.Buy, OrderSide.Sell })
+                using (PostOrder order = new PostOrder(glob, func, 0.05, side, false))
+                {
+                    order.Show();
+                    Assert.Equal(side == OrderSide.Buy ? "2 BTC" : "40 ETH", Make.Get<LinkLabel>(order, "linkLabel1").Text);
+                    Make.Call(order, "linkLabel1_LinkClicked", null, null);
+                    Assert.Equal(new[] { "40", "2" }, new[] { Make.Get<TextBox>(order, "textBox2").Text, Make.Get<TextBox>(order, "textBox3").Text });
+                }
         }
 
         [Fact]
@@ -68,7 +92,17 @@ namespace EasyForecast.Tests
             string journal;
             Form1 form = FormWithLevels(out trade, out journal);
             trade.Fee = 0.1m;
-            Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 100, 2), false);
+            trade.Blue = trade.Blue.GetRange(0, 1);//у старшего уровня одна точка - паттерна нет
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");//день луны - и когда месяц в датах первый
+            try
+            {
+                Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 100, 2), false);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             Make.Call(form, "ExecuteOrder", Order(OrderSide.Sell, 110, 2), false);
             Assert.Null(trade.ActivePosition);
 
@@ -79,6 +113,7 @@ namespace EasyForecast.Tests
             string[] enter = lines[1].Split(';');
             string[] exit = lines[2].Split(';');
             Assert.Equal(new[] { "ETHBTC", "1h", "Long" }, enter.Skip(1).Take(3));
+            Assert.Equal(new[] { "", "0" }, new[] { enter[5], enter[25] });//синего паттерна нет; день луны
             Assert.Equal("07", enter[11]);//последний жёлтый паттерн: после последней точки уровня
             Assert.Equal(new[] { "100", "100", "2", "200" }, enter.Skip(27).Take(4));
             Assert.Equal("", enter[34]);
@@ -103,6 +138,7 @@ namespace EasyForecast.Tests
             Trade trade;
             string journal;
             Form1 form = FormWithLevels(out trade, out journal);
+            trade.Candles["1h"].Insert(0, null);//старые свечи не загрузились: свеча ордера ищется всё равно
             BinanceOrder sell = Order(OrderSide.Sell, 20, 2);
             sell.Time = new DateTime(2026, 1, 7, 8, 0, 0);//предпоследняя свеча
             Make.Call(form, "ExecuteOrder", sell, false);

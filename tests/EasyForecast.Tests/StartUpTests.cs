@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 using Xunit;
@@ -88,27 +90,43 @@ namespace EasyForecast.Tests
         [Fact]
         public void ApiReadsTheServersRecordsInRussianFormats()
         {
-            ElneMexAPI api = new ElneMexAPI();
-            //запись свечи: open;close;high;low;время открытия;объём
-            BinanceKline k = api.ParseCandle("30000,5;30010,25;30020;29990,75;05.01.2026 04:00:00;123,5", api.getMinutesFromTimeFrame("4h"));
-            Assert.Equal(new[] { 30000.5m, 30010.25m, 30020m, 29990.75m, 123.5m }, new[] { k.Open, k.Close, k.High, k.Low, k.Volume });
-            Assert.Equal(new DateTime(2026, 1, 5, 4, 0, 0), k.OpenTime);
-            Assert.Equal(new DateTime(2026, 1, 5, 7, 59, 59), k.CloseTime);
+            Functionality func = new Functionality();
+            Assert.True(Math.Abs((func.DateTimeServer - DateTime.Now).TotalMinutes) < 1);
+            Assert.NotEqual(-1, func.d_time_ms);//первое чтение дождалось ответа сервера
 
-            DateTime now = api.GetServerTime();
-            Assert.True(Math.Abs((now - DateTime.Now).TotalMinutes) < 1);
-            MarketTrade btc = new MarketTrade("BTCUSDT@Binance");
-            DateTime from = now.AddDays(-2), to = now.AddDays(-1);
-            BinanceKline[] day = api.GetKlines(btc, "4h", from, to);
-            Assert.NotEmpty(day);
-            Assert.All(day, c => Assert.True(c.OpenTime >= from && c.OpenTime <= to && c.CloseTime == c.OpenTime.AddHours(4).AddSeconds(-1)));
-            BinanceKline last = api.LastKline(btc, "1h");
-            Assert.True(last.OpenTime <= DateTime.Now && last.CloseTime >= now);
-            Assert.Equal(new[] { "BTCUSDT@Binance", "ETHUSDT@Binance", "ETHBTC@Binance", "XMRUSD@Bitfinex", "LTCBTC@Bitfinex" }, api.GetAllPrices("").Select(t => t.ToString()));
-            Assert.Equal(new[] { "XMRUSD@Bitfinex", "LTCBTC@Bitfinex" }, api.GetAllPrices("Bitfinex").Select(t => t.ToString()));
-            Assert.Equal(new[] { "Binance", "Bitfinex" }, api.GetMarkets());
-            Assert.Equal(new[] { "BTCUSDT", "ETHUSDT", "ETHBTC" }, api.GetMarkets("Binance"));
-            Assert.Equal(4, api.Get24HPrice(btc).Count(v => v > 0));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                foreach (string name in new[] { "ru-RU", "en-US" })//формат сервера не зависит от культуры машины
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+                    ElneMexAPI api = new ElneMexAPI();
+                    //запись свечи: open;close;high;low;время открытия;объём
+                    BinanceKline k = api.ParseCandle("30000,5;30010,25;30020;29990,75;05.01.2026 04:00:00;123,5", api.getMinutesFromTimeFrame("4h"));
+                    Assert.Equal(new[] { 30000.5m, 30010.25m, 30020m, 29990.75m, 123.5m }, new[] { k.Open, k.Close, k.High, k.Low, k.Volume });
+                    Assert.Equal(new DateTime(2026, 1, 5, 4, 0, 0), k.OpenTime);
+                    Assert.Equal(new DateTime(2026, 1, 5, 7, 59, 59), k.CloseTime);
+
+                    DateTime now = api.GetServerTime();
+                    Assert.True(Math.Abs((now - DateTime.Now).TotalMinutes) < 1);
+                    MarketTrade btc = new MarketTrade("BTCUSDT@Binance");
+                    DateTime from = now.AddDays(-2), to = now.AddDays(-1);
+                    BinanceKline[] day = api.GetKlines(btc, "4h", from, to);
+                    Assert.NotEmpty(day);
+                    Assert.All(day, c => Assert.True(c.OpenTime >= from && c.OpenTime <= to && c.CloseTime == c.OpenTime.AddHours(4).AddSeconds(-1)));
+                    BinanceKline last = api.LastKline(btc, "1h");
+                    Assert.True(last.OpenTime <= DateTime.Now && last.CloseTime >= now);
+                    Assert.Equal(new[] { "BTCUSDT@Binance", "ETHUSDT@Binance", "ETHBTC@Binance", "XMRUSD@Bitfinex", "LTCBTC@Bitfinex" }, api.GetAllPrices("").Select(t => t.ToString()));
+                    Assert.Equal(new[] { "XMRUSD@Bitfinex", "LTCBTC@Bitfinex" }, api.GetAllPrices("Bitfinex").Select(t => t.ToString()));
+                    Assert.Equal(new[] { "Binance", "Bitfinex" }, api.GetMarkets());
+                    Assert.Equal(new[] { "BTCUSDT", "ETHUSDT", "ETHBTC" }, api.GetMarkets("Binance"));
+                    Assert.Equal(4, api.Get24HPrice(btc).Count(v => v > 0));
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -9,6 +9,7 @@ using EFClasses;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Net;
+using System.Threading.Tasks;
 
 
 namespace EasyForecast
@@ -106,18 +107,24 @@ namespace EasyForecast
          HttpWebRequest req = (HttpWebRequest)WebRequest.Create(uri);
          req.Timeout = 100000;
          HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-         Stream streamResponse = resp.GetResponseStream();
-
-         int result;
-         do
+         try
          {
-            result = streamResponse.Read(arr, 0, arr.Length);
-            if (result != 0)
+            Stream streamResponse = resp.GetResponseStream();
+
+            int result;
+            do
             {
-               strb.Append(encoding.GetString(arr, 0, result));
-            }
-         } while (result > 0);
-         resp.Close();
+               result = streamResponse.Read(arr, 0, arr.Length);
+               if (result != 0)
+               {
+                  strb.Append(encoding.GetString(arr, 0, result));
+               }
+            } while (result > 0);
+         }
+         finally
+         {
+            resp.Close();//и его поток - соединение освобождается и при ошибке чтения
+         }
 
          return strb.ToString();
       }
@@ -147,15 +154,15 @@ namespace EasyForecast
       {
          get
          {
-            if (d_time_ms == -1) CalibrateDateTime();
+            if (d_time_ms == -1) CalibrateDateTime().GetAwaiter().GetResult();//первое чтение ждёт калибровку
             return DateTime.Now.AddMilliseconds(-this.d_time_ms);
          }
       }
 
-      public async void CalibrateDateTime()
+      public async Task CalibrateDateTime()
       {
          if (client == null) client = new ElneMexAPI();
-         DateTime dt = await client.GetServerTimeAsync();
+         DateTime dt = await client.GetServerTimeAsync().ConfigureAwait(false);
          this.d_time_ms = (DateTime.Now - dt).TotalMilliseconds;
       }
 
@@ -274,7 +281,7 @@ namespace EasyForecast
                        orderby item.Value descending
                        select item;
 
-               if (patterns_ == "") patterns_ = GetLastPatterns(patterns, length);
+               if (patterns_ == "") patterns_ = GetLastPatterns(patterns, length - 1);
                Double all_count = 0;
 
                foreach (var val in q)
@@ -765,7 +772,7 @@ namespace EasyForecast
                if (fnd)
                {
                   find++;
-                  if (Klines[i + 1].Green) num++;
+                  if (Klines[i].Green) num++;
  
                }
             }
@@ -832,7 +839,7 @@ namespace EasyForecast
          {
             string search_var = "";
             int pattern_length = pattern.Length;
-            for (int j = 0; j < pattern_length; j++) search_var += senior[i + j].num_pattern.ToString();
+            for (int j = 0; j < pattern_length && i + j < senior.Count; j++) search_var += senior[i + j].num_pattern.ToString();
 
             int index = pattern_length - 2;
 
@@ -989,7 +996,7 @@ namespace EasyForecast
             for (int i = 0; i < legs.Count; i++)
             {
                int index = (legs[i].num_legs - 1) / 2;
-               if (index > -1)
+               if (legs[i].num_legs > 0)
                {
                   result[index].num_cases++;
                   result[index].Lenght += legs[i].Lenght;
@@ -1053,7 +1060,7 @@ namespace EasyForecast
       public int MoonDay(DateTime dt)
       {
          int result = -1;
-         DateTime moon = DateTime.Parse("23.12.2018");
+         DateTime moon = new DateTime(2018, 12, 23);
 
          int prev_day = -100;
          double koef = 29;

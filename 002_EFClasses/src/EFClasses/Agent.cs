@@ -34,7 +34,7 @@ namespace EFClasses
         public List<ConditionItem> Conditions = new List<ConditionItem>();
 
         [NonSerialized]
-        Random rand = new Random();
+        static Random rand = new Random();//один на всех: агенты, созданные подряд, получают разные айди
         
         public Agent()
         {

@@ -53,7 +53,7 @@ namespace EFClasses
             if (name == "WMA")
                 Core.Wma(0, cnt - 1, inReal, period, out outBegIdx, out outNbElement, outReal);//первый элемент должен быть пустым
 
-            for (int i = outBegIdx; i < klines.Count; i++)
+            for (int i = outBegIdx; i < outBegIdx + outNbElement; i++)
             {
                 if (i - outBegIdx < 0)
                     continue;

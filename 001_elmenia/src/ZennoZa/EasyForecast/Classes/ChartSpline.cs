@@ -57,7 +57,7 @@ namespace EasyForecast
 
 				if (name == "Moon")
 				{
-					var ethalon = DateTime.Parse("23.12.2018");
+					var ethalon = new DateTime(2018, 12, 23);
 					var bg = klines[0].Time;
 
 					int logsDay = -100;
@@ -78,13 +78,14 @@ namespace EasyForecast
 						else
 							output[x] = -100;												
 					}
+					outCount = klines.Count;//фаза - у каждой свечи
 				}
 
-				for (int x = outBeg + 1; x < klines.Count; x++)
+				for (int x = outBeg; x < outBeg + outCount; x++)//значение output[0] - у свечи outBeg
 				{
 					if (x - outBeg >= 0)
 					{
-						Y.Add((decimal)output[x - outBeg - 1]);
+						Y.Add((decimal)output[x - outBeg]);
 						X.Add(klines[x].Time);
 					}
 				}
@@ -101,7 +102,7 @@ namespace EasyForecast
 			int KK3 = (int)Math.Floor((Y / 100.0 + 49) * 0.75) - 38;
 			int JD = YY + MM + day + 59;
 			if (JD > 2299160) { JD -= KK3; }
-			double T1 = Normalize((JD - 2451550.1) / 83.019283);
+			double T1 = Normalize((JD - 2451550.1) / 29.530588853);
 			dlt = T1 * 29.53;
 			MFname = MoonPhaseCalc(dlt);
 			T1 = T1 * 2 * Math.PI;

@@ -4,6 +4,7 @@ using System.Text;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Net;
+using System.Globalization;
 using System.Security.Cryptography;
 
 namespace EasyForecast
@@ -19,15 +20,16 @@ namespace EasyForecast
 		{
 			decimal[] result = new decimal[4];
 			string[] res = getResponse(apiUrl + "analytics/Get24HPrice.ashx?market=" + symbol.Market + "&symbol=" + symbol.Symbol, System.Text.Encoding.UTF8).Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-			result[0] = decimal.Parse(res[0]);
-			result[1] = decimal.Parse(res[1]);
-			result[2] = decimal.Parse(res[2]);
-			result[3] = decimal.Parse(res[3]);
+			result[0] = decimal.Parse(res[0], serverCulture);
+			result[1] = decimal.Parse(res[1], serverCulture);
+			result[2] = decimal.Parse(res[2], serverCulture);
+			result[3] = decimal.Parse(res[3], serverCulture);
 			return result;
 		}
 
 
 		private string apiUrl = "http://api.example/api/";
+		private static CultureInfo serverCulture = new CultureInfo("ru-RU");//сервер пишет и читает числа и даты по-русски
         public Task<DateTime> GetServerTimeAsync()
         {
             return Task.Run(() => { return GetServerTime(); });
@@ -35,7 +37,7 @@ namespace EasyForecast
 
         public DateTime GetServerTime()
         {
-            return DateTime.Parse(getResponse(apiUrl + "getservertime.ashx", Encoding.UTF8));
+            return DateTime.Parse(getResponse(apiUrl + "getservertime.ashx", Encoding.UTF8), serverCulture);
         }
 
         public Task<string[]> GetMarketsAsync(string market = "")
@@ -70,7 +72,7 @@ namespace EasyForecast
                 {
                     string[] symbols = res[i].Split(';');
                     result.Add(new MarketTrade(symbols[0]));
-                    result[result.Count - 1].lastPrice = decimal.Parse(symbols[1]);
+                    result[result.Count - 1].lastPrice = decimal.Parse(symbols[1], serverCulture);
                 }
             }
             else 
@@ -79,7 +81,7 @@ namespace EasyForecast
                 {
                     string[] symbols = res[i].Split(';');
                     result.Add(new MarketTrade(symbols[0] + "@" + market));
-                    result[result.Count - 1].lastPrice = decimal.Parse(symbols[1]);
+                    result[result.Count - 1].lastPrice = decimal.Parse(symbols[1], serverCulture);
                 }
             }
 
@@ -98,10 +100,10 @@ namespace EasyForecast
             Dictionary<string, object> par = new Dictionary<string, object> { { "market", market.Market }, { "symbol", market.Symbol }, { "timeframe", timeframe } };            
 
             if (from != null)
-                par.Add("from", from.ToString());
+                par.Add("from", ((DateTime)from).ToString(serverCulture));
 
             if (to != null)
-                par.Add("to", to.ToString());            
+                par.Add("to", ((DateTime)to).ToString(serverCulture));            
 
             string[] res = getAPI(@"getcandles", par);
 
@@ -132,13 +134,13 @@ namespace EasyForecast
         {
             string[] pars = candle.Split(';');
             BinanceKline result = new BinanceKline();
-            result.Open = decimal.Parse(pars[0]);
-            result.Close = decimal.Parse(pars[1]);
-            result.High = decimal.Parse(pars[2]);
-            result.Low = decimal.Parse(pars[3]);
-            result.OpenTime = DateTime.Parse(pars[4]);
-            result.CloseTime = DateTime.Parse(pars[4]).AddMinutes(mins).AddSeconds(-1);
-            result.Volume = decimal.Parse(pars[5]);
+            result.Open = decimal.Parse(pars[0], serverCulture);
+            result.Close = decimal.Parse(pars[1], serverCulture);
+            result.High = decimal.Parse(pars[2], serverCulture);
+            result.Low = decimal.Parse(pars[3], serverCulture);
+            result.OpenTime = DateTime.Parse(pars[4], serverCulture);
+            result.CloseTime = DateTime.Parse(pars[4], serverCulture).AddMinutes(mins).AddSeconds(-1);
+            result.Volume = decimal.Parse(pars[5], serverCulture);
             return result;
         }
 
@@ -170,18 +172,24 @@ namespace EasyForecast
             var request = (HttpWebRequest)WebRequest.Create(uri);
             request.Timeout = 1000000;
             var response = (System.Net.HttpWebResponse)request.GetResponse();
-            var resStream = response.GetResponseStream();
-            int count = 0;
-            do
+            try
             {
-                count = resStream.Read(buf, 0, buf.Length);
-                if (count != 0)
+                var resStream = response.GetResponseStream();
+                int count = 0;
+                do
                 {
-                    sb.Append(encoding.GetString(buf, 0, count));
+                    count = resStream.Read(buf, 0, buf.Length);
+                    if (count != 0)
+                    {
+                        sb.Append(encoding.GetString(buf, 0, count));
+                    }
                 }
+                while (count > 0);            
             }
-            while (count > 0);            
-            response.Close();
+            finally
+            {
+                response.Close();//и его поток - соединение освобождается и при ошибке чтения
+            }
             return sb.ToString();
         }
 

@@ -106,7 +106,7 @@ namespace EasyForecast
                 arrFullValue[29] = order.OriginalQuantity.ToString(); //Кол - во монет
                 arrFullValue[30] = Math.Round(order.OriginalQuantity * order.Price, 8).ToString(); //Объем входа
 
-                arrFullValue[31] = position.StopLoss != null && position.StopLoss.StopPrice > 0 ? position.StopLoss.Price.ToString() : "0"; //Stop-loss
+                arrFullValue[31] = position.StopLoss != null && position.StopLoss.StopPrice > 0 ? position.StopLoss.StopPrice.ToString() : "0"; //Stop-loss
 
             }
             //ВЫХОД ИЗ ПОЗЫ

@@ -258,6 +258,7 @@ namespace EasyForecast
                         catch { }
 
                         List<Control> ctrl = new List<Control>();
+                        RetCtrls.Clear();//только элементы этой формы
                         ctrl = Parse_Controls(frms[i].Controls);
                         for (int c = 0; c < ctrl.Count; c++)
                         {
