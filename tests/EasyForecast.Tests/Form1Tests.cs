@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 using Xunit;
@@ -161,18 +159,12 @@ namespace EasyForecast.Tests
             Make.Get<ComboBox>(form, "comboBox3").SelectedItem = "Moon";
             Make.Call(form, "button1_Click", null, EventArgs.Empty);
 
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");//месяц в датах идёт первым
-            try
+            Make.InCulture("en-US", () =>//месяц в датах идёт первым
             {
                 using (Bitmap bitmap = new Bitmap(1040, 470))
                 using (Graphics g = Graphics.FromImage(bitmap))
                     Make.Call(form, "pictureBox1_Paint", null, new PaintEventArgs(g, new Rectangle(0, 0, 1040, 470)));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            });
 
             ChartSpline sma = glob.chartSplines[0];
             Assert.Equal("SMA", sma.name);

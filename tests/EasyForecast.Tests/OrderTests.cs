@@ -1,9 +1,7 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 using Xunit;
@@ -60,16 +58,7 @@ namespace EasyForecast.Tests
             Assert.Equal(Color.DarkGoldenrod, price.BackColor);
             price.Text = "0,25";
             Assert.True(Make.Get<Button>(post, "button2").Enabled);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");//культура с точкой: запятая - тоже дробная часть
-            try
-            {
-                price.Text = "0,5";
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            Make.InCulture("en-US", () => price.Text = "0,5");//культура с точкой: запятая - тоже дробная часть
             Assert.Equal("10", total.Text);
             post.Close();
 
@@ -93,16 +82,7 @@ namespace EasyForecast.Tests
             Form1 form = FormWithLevels(out trade, out journal);
             trade.Fee = 0.1m;
             trade.Blue = trade.Blue.GetRange(0, 1);//у старшего уровня одна точка - паттерна нет
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");//день луны - и когда месяц в датах первый
-            try
-            {
-                Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 100, 2), false);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            Make.InCulture("en-US", () => Make.Call(form, "ExecuteOrder", Order(OrderSide.Buy, 100, 2), false));//день луны - и когда месяц в датах первый
             Make.Call(form, "ExecuteOrder", Order(OrderSide.Sell, 110, 2), false);
             Assert.Null(trade.ActivePosition);
 

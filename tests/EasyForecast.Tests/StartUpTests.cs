@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Binance.Net.Objects;
 using Xunit;
@@ -94,12 +92,9 @@ namespace EasyForecast.Tests
             Assert.True(Math.Abs((func.DateTimeServer - DateTime.Now).TotalMinutes) < 1);
             Assert.NotEqual(-1, func.d_time_ms);//первое чтение дождалось ответа сервера
 
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            try
-            {
-                foreach (string name in new[] { "ru-RU", "en-US" })//формат сервера не зависит от культуры машины
+            foreach (string name in new[] { "ru-RU", "en-US" })//формат сервера не зависит от культуры машины
+                Make.InCulture(name, () =>
                 {
-                    Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
                     ElneMexAPI api = new ElneMexAPI();
                     //запись свечи: open;close;high;low;время открытия;объём
                     BinanceKline k = api.ParseCandle("30000,5;30010,25;30020;29990,75;05.01.2026 04:00:00;123,5", api.getMinutesFromTimeFrame("4h"));
@@ -121,12 +116,7 @@ namespace EasyForecast.Tests
                     Assert.Equal(new[] { "Binance", "Bitfinex" }, api.GetMarkets());
                     Assert.Equal(new[] { "BTCUSDT", "ETHUSDT", "ETHBTC" }, api.GetMarkets("Binance"));
                     Assert.Equal(4, api.Get24HPrice(btc).Count(v => v > 0));
-                }
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+                });
         }
     }
 }

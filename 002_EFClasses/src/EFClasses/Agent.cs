@@ -33,7 +33,6 @@ namespace EFClasses
         
         public List<ConditionItem> Conditions = new List<ConditionItem>();
 
-        [NonSerialized]
         static Random rand = new Random();//один на всех: агенты, созданные подряд, получают разные айди
         
         public Agent()
