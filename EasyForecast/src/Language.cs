@@ -137,7 +137,7 @@ namespace EasyForecast
                     translated.Add(new Translate(HttpUtility.HtmlDecode(nodes[i]["lang"].InnerText), HttpUtility.HtmlDecode(nodes[i]["input"].InnerText), HttpUtility.HtmlDecode(nodes[i]["output"].InnerText)));
                 }
             }
-            catch (Exception ex) { string t = ex.Message; }
+            catch { }
         }
 
         public void Save()
@@ -162,7 +162,7 @@ namespace EasyForecast
                     fStream.Close();
                 }
             }
-            catch (Exception ex) { string t = ex.Message; }
+            catch { }
         }
         public LanguageCollect Parse(string value)
         {
@@ -270,7 +270,7 @@ namespace EasyForecast
                                 {
                                     ctrl[c].Text = Translate(lang, ctrl[c].Text);
                                 }
-                                catch (Exception s1) { string ss = s1.Message; }
+                                catch { }
                             }
                         }
                     }
@@ -286,7 +286,7 @@ namespace EasyForecast
             foreach (Control ctrl in ctrls)
             {
                 RetCtrls.Add(ctrl);
-                List<Control> liChldCtrls = Parse_Controls(ctrl.Controls);
+                Parse_Controls(ctrl.Controls);
             }
             return RetCtrls;
         }

@@ -445,11 +445,11 @@ namespace EasyForecast
         {
             if (Santiment)
             {
-                DateTime JustForDemostration = func.DateTimeServer.AddMonths(-3);
+                DateTime loadFrom = func.DateTimeServer.AddMonths(-3);
 
                 if (fiveMinKlinesForSantiment.Count > 0)
-                    JustForDemostration = fiveMinKlinesForSantiment[fiveMinKlinesForSantiment.Count - 1].CloseTime;
-                var kliness = func.client.GetKlines(Symbol, "5m", JustForDemostration.AddMinutes(-delta.TotalMinutes * 10), func.DateTimeServer.AddMinutes(delta.TotalMinutes * 10));
+                    loadFrom = fiveMinKlinesForSantiment[fiveMinKlinesForSantiment.Count - 1].CloseTime;
+                var kliness = func.client.GetKlines(Symbol, "5m", loadFrom.AddMinutes(-delta.TotalMinutes * 10), func.DateTimeServer.AddMinutes(delta.TotalMinutes * 10));
                 for (int j = 0; j < kliness.Length; j++)
                 {
                     bool finded = false;
@@ -498,7 +498,6 @@ namespace EasyForecast
                         else
                             inClose[i] = (double)Klines[i].Close;
 
-                    TicTacTec.TA.Library.Core.RetCode retCode;
                     for (int i = 0; i < Klines.Count; i++)
                     {
                         inHigh[i] = (double)Klines[i].High;
@@ -508,19 +507,19 @@ namespace EasyForecast
                         else
                             inClose[i] = (double)Klines[i].Close;
                     }
-                    retCode = TicTacTec.TA.Library.Core.Atr(0, length-1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
+                    TicTacTec.TA.Library.Core.Atr(0, length-1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
                     for (int i = (RSIperiod); i < Klines.Count; i++)
                         Klines[i].ATR = outReal[i - RSIperiod];
 
-                    retCode = TicTacTec.TA.Library.Core.Rsi(0, length-1, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
+                    TicTacTec.TA.Library.Core.Rsi(0, length-1, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
                     for (int i = (RSIperiod); i < Klines.Count; i++)
                         Klines[i].RSI = outReal[i - RSIperiod];
 
-                    retCode = TicTacTec.TA.Library.Core.Cci(0, length-1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
+                    TicTacTec.TA.Library.Core.Cci(0, length-1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
                     for (int i = (RSIperiod); i < Klines.Count; i++)
                         Klines[i].CCI = outReal[i - RSIperiod + 1];
 
-                    retCode = TicTacTec.TA.Library.Core.Adx(0, length -1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
+                    TicTacTec.TA.Library.Core.Adx(0, length -1, inHigh, inLow, inClose, RSIperiod, out outBegIdx1, out outNb1, outReal);
                     for (int i = 2 * (RSIperiod); i < Klines.Count; i++)
                     {
                         Klines[i].ADX = outReal[i - 2 * RSIperiod + 1];
@@ -532,7 +531,7 @@ namespace EasyForecast
                         MACDSlowPeriod = 12;
                         MACDSignalPeriod = 9;
                     }
-                    retCode = TicTacTec.TA.Library.Core.Macd(0, length - 1, inClose, MACDFastPeriod, MACDSlowPeriod, MACDSignalPeriod, out a, out b, outMACD, outMACDSignal, outMACDHist);
+                    TicTacTec.TA.Library.Core.Macd(0, length - 1, inClose, MACDFastPeriod, MACDSlowPeriod, MACDSignalPeriod, out a, out b, outMACD, outMACDSignal, outMACDHist);
                     for (int i = a; i < Klines.Count; i++)
                     {
                         Klines[i].outMACD = outMACD[i - a];
@@ -561,7 +560,6 @@ namespace EasyForecast
 
                         for (int i = start; i < Klines.Count; i++)
                         {
-                            int cnt = 0;
                             decimal sell = 0;
                             decimal buy = 0;
                             for (int j = 0; j < fiveMinKlinesForSantiment.Count; j++)

@@ -38,25 +38,25 @@ namespace EFClasses
 
                 if (klines.Count > count)
                 {
-                    Helper MIntersection_LONG = new Helper();
-                    MIntersection_LONG.FillMovingAverage(condition.Intersection_SHORT_NAME, condition.Intersection_SHORT_PERIOD, klines.GetRange(klines.Count - count, count), klines[klines.Count - 1].Close);
-
                     Helper MIntersection_SHORT = new Helper();
-                    MIntersection_SHORT.FillMovingAverage(condition.Intersection_LONG_NAME, condition.Intersection_LONG_PERIOD, klines.GetRange(klines.Count - count, count), klines[klines.Count - 1].Close);
+                    MIntersection_SHORT.FillMovingAverage(condition.Intersection_SHORT_NAME, condition.Intersection_SHORT_PERIOD, klines.GetRange(klines.Count - count, count), klines[klines.Count - 1].Close);
 
-                    int ccc = MIntersection_SHORT.X.Count <= MIntersection_LONG.X.Count ? MIntersection_SHORT.X.Count : MIntersection_LONG.X.Count;
-                    int x = MIntersection_SHORT.X.Count <= MIntersection_LONG.X.Count ? MIntersection_LONG.X.Count - MIntersection_SHORT.X.Count : MIntersection_SHORT.X.Count - MIntersection_LONG.X.Count;
+                    Helper MIntersection_LONG = new Helper();
+                    MIntersection_LONG.FillMovingAverage(condition.Intersection_LONG_NAME, condition.Intersection_LONG_PERIOD, klines.GetRange(klines.Count - count, count), klines[klines.Count - 1].Close);
+
+                    int commonCount = MIntersection_LONG.X.Count <= MIntersection_SHORT.X.Count ? MIntersection_LONG.X.Count : MIntersection_SHORT.X.Count;
+                    int x = MIntersection_LONG.X.Count <= MIntersection_SHORT.X.Count ? MIntersection_SHORT.X.Count - MIntersection_LONG.X.Count : MIntersection_LONG.X.Count - MIntersection_SHORT.X.Count;
                     if (isLong)
                     {
                         if (condition.type == ConditionType.Buy)
                         {
-                            for (int i = ccc - 1; i > 0; i--)
+                            for (int i = commonCount - 1; i > 0; i--)
                             {
-                                if (MIntersection_SHORT.Y[i] < MIntersection_LONG.Y[i + x] && MIntersection_SHORT.Y[i - 1] > MIntersection_LONG.Y[i + x - 1])
+                                if (MIntersection_LONG.Y[i] < MIntersection_SHORT.Y[i + x] && MIntersection_LONG.Y[i - 1] > MIntersection_SHORT.Y[i + x - 1])
                                 {
-                                    if (ccc - i >= condition.MinCandleBack)
+                                    if (commonCount - i >= condition.MinCandleBack)
                                     {
-                                        if (ccc - i <= condition.MaxCandleBack)
+                                        if (commonCount - i <= condition.MaxCandleBack)
                                         {
                                             result = true;
                                             break;
@@ -68,13 +68,13 @@ namespace EFClasses
                         }
                         else//sell
                         {
-                            for (int i = ccc - 1; i > 0; i--)
+                            for (int i = commonCount - 1; i > 0; i--)
                             {
-                                if (MIntersection_SHORT.Y[i] > MIntersection_LONG.Y[i + x] && MIntersection_SHORT.Y[i - 1] < MIntersection_LONG.Y[i + x - 1])
+                                if (MIntersection_LONG.Y[i] > MIntersection_SHORT.Y[i + x] && MIntersection_LONG.Y[i - 1] < MIntersection_SHORT.Y[i + x - 1])
                                 {
-                                    if (ccc - i >= condition.MinCandleBack)
+                                    if (commonCount - i >= condition.MinCandleBack)
                                     {
-                                        if (ccc - i <= condition.MaxCandleBack)
+                                        if (commonCount - i <= condition.MaxCandleBack)
                                         {
                                             result = true;
                                             break;
@@ -88,13 +88,13 @@ namespace EFClasses
                     {
                         if (condition.type == ConditionType.Buy)
                         {
-                            for (int i = ccc - 1; i > 0; i--)
+                            for (int i = commonCount - 1; i > 0; i--)
                             {
-                                if (MIntersection_SHORT.Y[i] > MIntersection_LONG.Y[i + x] && MIntersection_SHORT.Y[i - 1] < MIntersection_LONG.Y[i + x - 1])
+                                if (MIntersection_LONG.Y[i] > MIntersection_SHORT.Y[i + x] && MIntersection_LONG.Y[i - 1] < MIntersection_SHORT.Y[i + x - 1])
                                 {
-                                    if (ccc - i >= condition.MinCandleBack)
+                                    if (commonCount - i >= condition.MinCandleBack)
                                     {
-                                        if (ccc - i <= condition.MaxCandleBack)
+                                        if (commonCount - i <= condition.MaxCandleBack)
                                         {
                                             result = true;
                                             break;
@@ -106,13 +106,13 @@ namespace EFClasses
                         }
                         else//sell
                         {
-                            for (int i = ccc - 1; i > 0; i--)
+                            for (int i = commonCount - 1; i > 0; i--)
                             {
-                                if (MIntersection_SHORT.Y[i] < MIntersection_LONG.Y[i + x] && MIntersection_SHORT.Y[i - 1] > MIntersection_LONG.Y[i + x - 1])
+                                if (MIntersection_LONG.Y[i] < MIntersection_SHORT.Y[i + x] && MIntersection_LONG.Y[i - 1] > MIntersection_SHORT.Y[i + x - 1])
                                 {
-                                    if (ccc - i >= condition.MinCandleBack)
+                                    if (commonCount - i >= condition.MinCandleBack)
                                     {
-                                        if (ccc - i <= condition.MaxCandleBack)
+                                        if (commonCount - i <= condition.MaxCandleBack)
                                         {
                                             result = true;
                                             break;

@@ -351,7 +351,6 @@ namespace EasyForecast
                patterns.Add(new PatternPoint(items[0].Value, items[0].Time, !items[0].Max, 0));
 
                bool new_extr = items[0].Max;
-               int last_index = -1;
 
                for (int i = 1; i < items.Count - 1; i++)
                {
@@ -362,7 +361,6 @@ namespace EasyForecast
                      {
                         patterns.Add(new PatternPoint(items[i].Value, items[i].Time, new_extr, i));
                         new_extr = !new_extr;
-                        last_index = i;
                      }
                   }
                   else
@@ -371,7 +369,6 @@ namespace EasyForecast
                      {
                         patterns.Add(new PatternPoint(items[i].Value, items[i].Time, new_extr, i));
                         new_extr = !new_extr;
-                        last_index = i;
                      }
                   }
                }
@@ -696,7 +693,7 @@ namespace EasyForecast
             }
 
             //считаем статистику по дням недели на основе набора паттернов
-            List<int[]> kux = this.GetFoodForPattern(text + fc.pattern, patterns);
+            List<int[]> matches = this.GetFoodForPattern(text + fc.pattern, patterns);
             Dictionary<System.DayOfWeek, int> stats = new Dictionary<System.DayOfWeek, int>();
             stats.Add(DayOfWeek.Monday, 0);
             stats.Add(DayOfWeek.Tuesday, 0);
@@ -705,9 +702,9 @@ namespace EasyForecast
             stats.Add(DayOfWeek.Friday, 0);
             stats.Add(DayOfWeek.Saturday, 0);
             stats.Add(DayOfWeek.Sunday, 0);
-            for (int j = 0; j < kux.Count; j++)
+            for (int j = 0; j < matches.Count; j++)
             {
-               PatternPoint pp = patterns[kux[j][1]];
+               PatternPoint pp = patterns[matches[j][1]];
                stats[pp.Time.DayOfWeek] += 1;
             }
 
@@ -799,9 +796,6 @@ namespace EasyForecast
       public int num_small_legs(PatternPoint[] pattern, List<PatternPoint> items)
       {
          int result = 0;
-         PatternPoint first = pattern[0];
-         PatternPoint sec = pattern[1];
-
          result = pattern[1].index - pattern[0].index;
 
          return result;
@@ -910,8 +904,6 @@ namespace EasyForecast
             //паттерн подтвердился
             if (find)
             {
-               int a = items[j].num_pattern;
-               int b = items[j + pattern.Length - 1].num_pattern;
                result.Add(new int[2] { j, j + pattern.Length - 1});
 
             }
@@ -1067,8 +1059,8 @@ namespace EasyForecast
 
          double days = (moon - dt).TotalDays;
          int x1 = (int)days / (int)koef;             
-         double x2 = ((double)days / koef - (double)x1) * koef;
-         int x = (int)x2 / (int)1;
+         double x2 = (days / koef - x1) * koef;
+         int x = (int)x2 / 1;
 
          
 
@@ -1087,7 +1079,6 @@ namespace EasyForecast
 
       public List<BinanceKline> getDMARK(List<BinanceKline> klines)
       {
-         bool new_ex = false;
          int value = 0;
 
          for (int i = 4; i < klines.Count; i++)
@@ -1096,13 +1087,11 @@ namespace EasyForecast
                if (klines[i].Close > klines[i - 4].Close)
                {
                   //здесь повышение цены
-                  new_ex = true;
                   if (value < 0) value = 1; else value++;
                }
                else
                {
                   //здесь снижение цены
-                  new_ex = false;
                   if (value > 0) value = -1; else value--;
                }
 
